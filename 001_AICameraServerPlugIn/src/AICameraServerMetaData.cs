@@ -188,7 +188,7 @@ namespace AICameraServerPlugIn
             if (vehicleType == "Car") index = 1U;
             else if (vehicleType == "Bus") index = 2U;
             else if (vehicleType == "Truck") index = 3U;
-            else if (vehicleType == "Motocycle") index = 4U;
+            else if (vehicleType == "Motorcycle") index = 4U;
             else if (vehicleType == "Bicycle") index = 5U;
             return index;
         }
@@ -223,12 +223,15 @@ namespace AICameraServerPlugIn
         private static readonly Int32  Hat_bitposition     = 38;           // [38  - 39]
         private static readonly UInt64 Glass_bitMask       = 0x0003;       // [0   - 3]
         private static readonly Int32  Glass_bitposition   = 36;           // [36  - 37]
+        private static readonly UInt64 Mask_bitMask        = 0x0003;       // [0   - 3]
+        private static readonly Int32  Mask_bitposition    = 34;           // [34  - 35]
         public UInt64 Version;
         public UInt64 Likelihood;
         public UInt64 Gender;
         public UInt64 Age;
         public UInt64 Hat;
         public UInt64 Glass;
+        public UInt64 Mask;
 
         public UInt64 GetUInt64()
         {
@@ -246,6 +249,8 @@ namespace AICameraServerPlugIn
             value = (UInt64)((Hat) << Hat_bitposition);
             temp = (temp | (Int64)value);
             value = (UInt64)((Glass) << Glass_bitposition);
+            temp = (temp | (Int64)value);
+            value = (UInt64)((Mask) << Mask_bitposition);
             temp = (temp | (Int64)value);
 
             return (UInt64)temp;
@@ -267,6 +272,8 @@ namespace AICameraServerPlugIn
             Hat = (value & Hat_bitMask);
             value = (customTag >> Glass_bitposition);
             Glass = (value & Glass_bitMask);
+            value = (customTag >> Mask_bitposition);
+            Mask = (value & Mask_bitMask);
         }
 
         public UInt64 GetGenderIdx(string gender)
@@ -288,4 +295,23 @@ namespace AICameraServerPlugIn
         }
     }
 
+    public class licenseplate_v1
+    {
+        private static readonly Int32  Version_bitposition = 60;           // [60  - 63]
+        private static readonly Int32  Likelihood_bitposition = 48;        // [48  - 55]
+        public UInt64 Likelihood;
+
+        public UInt64 GetUInt64()
+        {
+            Int64 temp = 0;
+            UInt64 value = 0;
+
+            value = ((UInt64)1 << Version_bitposition);
+            temp = (temp | (Int64)value);
+            value = (UInt64)((Likelihood) << Likelihood_bitposition);
+            temp = (temp | (Int64)value);
+
+            return (UInt64)temp;
+        }
+    }
 }

@@ -11,16 +11,15 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
 using VideoOS.Platform;
-using VideoOS.Platform.Client;
 using VideoOS.Platform.Data;
 using VideoOS.Platform.Live;
-using VideoOS.Platform.ConfigurationItems;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Runtime.InteropServices;
 using System.Xml.Serialization;
 using System.Globalization;
 using System.Timers;
+using AICameraServerPlugIn;
 
 namespace AICameraServiceWorker
 {
@@ -773,7 +772,7 @@ namespace AICameraServiceWorker
         {
             lstFFMetaPath = new List<string>();
 
-            string strPath = @"C:\Program Files\Milestone\MIPPlugins\AICameraServer\RoadAISchema.json";
+            string strPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RoadAISchema.json");
             var usagePlanJson = File.ReadAllText(strPath);
             clOpenApp data = JsonConvert.DeserializeObject<clOpenApp>(usagePlanJson);
 

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using CommonLibrary;
 using VideoOS.Platform.Search;
 using VideoOS.Platform.Search.Results;
-using CommonLibrary.StreamHandle;
 
 namespace AISearchVehicle.SearchAgent
 {

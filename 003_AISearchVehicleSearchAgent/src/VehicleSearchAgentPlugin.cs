@@ -1,7 +1,6 @@
 using CommonLibrary;
 using System;
 using System.Threading;
-using VideoOS.Platform.WorkSpace;
 using VideoOS.Platform.Search;
 using VideoOS.Platform.Search.FilterCategories;
 using AISearchVehicle.Properties;
