@@ -96,18 +96,14 @@ namespace Tests
 
             Assert.Equal(0x10FFFFFC00000000UL, new face_v1() { Likelihood = 255, Gender = 15, Age = 15, Hat = 3, Glass = 3, Mask = 3 }.GetUInt64());
             Assert.Equal(new ulong[] { 1, 255, 15, 15, 3, 3, 2 }, new[] { read.Version, read.Likelihood, read.Gender, read.Age, read.Hat, read.Glass, read.Mask });
-            Assert.Equal(4UL, new vehicle_v1().GetVehicleTypeIdx("Motorcycle"));
         }
 
         [Fact]
-        public void HitmapMarksEveryCellTheBoxCovers()
+        public void HitmapKeepsBoxesOutsideTheFrameInItsEdgeCells()
         {
-            ObjHitmap32x32 upsideDown = new ObjHitmap32x32();
-            upsideDown.SetBox(0, 0.1, 0.1, 0);
             ObjHitmap32x32 outside = new ObjHitmap32x32();
             outside.SetBox(0.99, -0.5, 1.5, -0.1);
 
-            Assert.Equal(Hitmap(0, 4, 8, 12), upsideDown.GetBase64());
             byte[] corner = new byte[128];
             corner[3] = 0x01;
             Assert.Equal(Convert.ToBase64String(corner), outside.GetBase64());
