@@ -78,10 +78,10 @@ namespace Tests
                 + "<tt:Class><tt:Type Likelihood=\"0.5\">" + type + "</tt:Type></tt:Class>" + info + bestShot + "</tt:Appearance></tt:Object>\n";
         }
 
-        public static string Vehicle(int id, string vehicleType, string colors, DateTime? bestShotUtc)
+        public static string Vehicle(int id, string vehicleType, string colors, DateTime? bestShotUtc, string box = SmallBox)
         {
             string clusters = string.Concat(colors.Split(',').Where(c => c != "").Select(c => "<tt:ColorCluster><tt:ColorString>" + c + "</tt:ColorString></tt:ColorCluster>"));
-            return Obj(id, SmallBox, "Vehicle", "<tt:VehicleInfo><tt:Type>" + vehicleType + "</tt:Type><tt:Color>" + clusters + "</tt:Color></tt:VehicleInfo>", bestShotUtc);
+            return Obj(id, box, "Vehicle", "<tt:VehicleInfo><tt:Type>" + vehicleType + "</tt:Type><tt:Color>" + clusters + "</tt:Color></tt:VehicleInfo>", bestShotUtc);
         }
 
         // Covers the cells of rows 0 to 3 and columns 0 to 3.

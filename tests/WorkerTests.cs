@@ -49,9 +49,7 @@ namespace Tests
             TestSite.RunWorker(
                 TestSite.Packet(FrameTime, TestSite.Vehicle(1, "Car", "Red,White", null)),
                 TestSite.Packet(FrameTime.AddSeconds(1),
-                    TestSite.Obj(1, "left=\"0.5\" top=\"0.6\" right=\"0.6\" bottom=\"0.5\"", "Vehicle",
-                        "<tt:VehicleInfo><tt:Type>Car</tt:Type><tt:Color><tt:ColorCluster><tt:ColorString>Red</tt:ColorString></tt:ColorCluster>"
-                        + "<tt:ColorCluster><tt:ColorString>White</tt:ColorString></tt:ColorCluster></tt:Color></tt:VehicleInfo>", bestShot),
+                    TestSite.Vehicle(1, "Car", "Red,White", bestShot, "left=\"0.5\" top=\"0.6\" right=\"0.6\" bottom=\"0.5\""),
                     TestSite.Obj(2, TestSite.SmallBox, "Human", person, bestShot),
                     TestSite.Obj(3, TestSite.SmallBox, "Face", face, bestShot),
                     TestSite.Obj(4, TestSite.SmallBox, "LicensePlate", "", bestShot),

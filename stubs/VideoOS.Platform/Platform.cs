@@ -30,8 +30,7 @@ namespace VideoOS.Platform
 
     public enum EnvironmentType
     {
-        Service,
-        SmartClient
+        Service
     }
 
     public class FQID

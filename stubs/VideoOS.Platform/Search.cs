@@ -66,12 +66,10 @@ namespace VideoOS.Platform.Search
         protected SearchFilterCategory(string name, Image icon, SearchFilter[] filters)
         {
             Name = name;
-            Icon = icon;
             Filters = filters;
         }
 
         public string Name { get; }
-        public Image Icon { get; }
         public SearchFilter[] Filters { get; }
     }
 
@@ -79,10 +77,8 @@ namespace VideoOS.Platform.Search
     {
         protected SearchResultData(Guid id)
         {
-            Id = id;
         }
 
-        public Guid Id { get; }
         public Item Item { get; set; }
         public DateTime TriggerTime { get; set; }
 
