@@ -734,15 +734,15 @@ namespace AICameraServiceWorker
 
         private UInt64 parseXmlObjLicensePlateInfo(XmlNode objNode, XmlNamespaceManager nsmgr)
         {
-            licenseplate_v1 licehseplate = new licenseplate_v1();
+            licenseplate_v1 licensePlate = new licenseplate_v1();
 
             XmlNode typeNode = objNode.SelectSingleNode("tt:Class/tt:Type", nsmgr);
             string likelihood = typeNode.Attributes["Likelihood"].Value;
-            licehseplate.Likelihood = (UInt64)(float.Parse(likelihood, CultureInfo.InvariantCulture) * 10);
+            licensePlate.Likelihood = (UInt64)(float.Parse(likelihood, CultureInfo.InvariantCulture) * 10);
 
             DebugLog.WriteLine("AICameraServiceWorker: LicensePlate");
 
-            return licehseplate.GetUInt64();
+            return licensePlate.GetUInt64();
         }
 
 
@@ -773,8 +773,8 @@ namespace AICameraServiceWorker
             lstFFMetaPath = new List<string>();
 
             string strPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RoadAISchema.json");
-            var usagePlanJson = File.ReadAllText(strPath);
-            clOpenApp data = JsonConvert.DeserializeObject<clOpenApp>(usagePlanJson);
+            var schemaJson = File.ReadAllText(strPath);
+            clOpenApp data = JsonConvert.DeserializeObject<clOpenApp>(schemaJson);
 
             if (data.appName == "FF_RoadWatch")
             {

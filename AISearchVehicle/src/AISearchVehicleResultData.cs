@@ -24,105 +24,105 @@ namespace AISearchVehicle.SearchAgent
         {
             Collection<ResultProperty> properties = new Collection<ResultProperty>();
 
-            string vehiceType = "";
+            string vehicleType = "";
             switch(Type)
             {
                 case 1:
-                    vehiceType = this.languageInstance.GetText("IDS_CMS_CAR");
+                    vehicleType = this.languageInstance.GetText("IDS_CMS_CAR");
                     break;
                 case 2:
-                    vehiceType = this.languageInstance.GetText("IDS_CMS_BUS");
+                    vehicleType = this.languageInstance.GetText("IDS_CMS_BUS");
                     break;
                 case 3:
-                    vehiceType = this.languageInstance.GetText("IDS_CMS_TRUCK");
+                    vehicleType = this.languageInstance.GetText("IDS_CMS_TRUCK");
                     break;
                 case 4:
-                    vehiceType = this.languageInstance.GetText("IDS_CMS_MOTORCYCLE");
+                    vehicleType = this.languageInstance.GetText("IDS_CMS_MOTORCYCLE");
                     break;
                 case 5:
-                    vehiceType = this.languageInstance.GetText("IDS_CMS_BICYCLE");
+                    vehicleType = this.languageInstance.GetText("IDS_CMS_BICYCLE");
                     break;
                 default:
-                    vehiceType = "-";
+                    vehicleType = "-";
                     break;
             }
-            ResultProperty property_VehiceType = new ResultProperty(this.languageInstance.GetText("IDS_CMS_TYPE2"), vehiceType);
-            properties.Add(property_VehiceType);
+            ResultProperty property_VehicleType = new ResultProperty(this.languageInstance.GetText("IDS_CMS_TYPE2"), vehicleType);
+            properties.Add(property_VehicleType);
 
-            string vehiceColor1 = "";
+            string vehicleColor1 = "";
             switch (Color1)
             {
                 case 1:
-                    vehiceColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_BLACK");
+                    vehicleColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_BLACK");
                     break;
                 case 2:
-                    vehiceColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_GRAY");
+                    vehicleColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_GRAY");
                     break;
                 case 3:
-                    vehiceColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_WHITE");
+                    vehicleColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_WHITE");
                     break;
                 case 4:
-                    vehiceColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_RED");
+                    vehicleColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_RED");
                     break;
                 case 5:
-                    vehiceColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_ORANGE");
+                    vehicleColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_ORANGE");
                     break;
                 case 6:
-                    vehiceColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_YELLOW");
+                    vehicleColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_YELLOW");
                     break;
                 case 7:
-                    vehiceColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_GREEN");
+                    vehicleColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_GREEN");
                     break;
                 case 8:
-                    vehiceColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_BLUE");
+                    vehicleColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_BLUE");
                     break;
                 case 9:
-                    vehiceColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_PURPLE");
+                    vehicleColor1 = this.languageInstance.GetText("IDS_CMS_COLOR_PURPLE");
                     break;
                 default:
-                    vehiceColor1 = "-";
+                    vehicleColor1 = "-";
                     break;
             }
 
-            string vehiceColor2 = "";
+            string vehicleColor2 = "";
             switch (Color2)
             {
                 case 1:
-                    vehiceColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_BLACK");
+                    vehicleColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_BLACK");
                     break;
                 case 2:
-                    vehiceColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_GRAY");
+                    vehicleColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_GRAY");
                     break;
                 case 3:
-                    vehiceColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_WHITE");
+                    vehicleColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_WHITE");
                     break;
                 case 4:
-                    vehiceColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_RED");
+                    vehicleColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_RED");
                     break;
                 case 5:
-                    vehiceColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_ORANGE");
+                    vehicleColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_ORANGE");
                     break;
                 case 6:
-                    vehiceColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_YELLOW");
+                    vehicleColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_YELLOW");
                     break;
                 case 7:
-                    vehiceColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_GREEN");
+                    vehicleColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_GREEN");
                     break;
                 case 8:
-                    vehiceColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_BLUE");
+                    vehicleColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_BLUE");
                     break;
                 case 9:
-                    vehiceColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_PURPLE");
+                    vehicleColor2 = this.languageInstance.GetText("IDS_CMS_COLOR_PURPLE");
                     break;
                 default:
                     break;
             }
-            if (vehiceColor1 != "" && vehiceColor2 != "")
+            if (vehicleColor1 != "" && vehicleColor2 != "")
             {
-                vehiceColor1 = vehiceColor1 + ", " + vehiceColor2;
+                vehicleColor1 = vehicleColor1 + ", " + vehicleColor2;
             }
-            ResultProperty property_VehiceColor = new ResultProperty(this.languageInstance.GetText("IDS_CMS_COLOR_COLOR"), vehiceColor1);
-            properties.Add(property_VehiceColor);
+            ResultProperty property_VehicleColor = new ResultProperty(this.languageInstance.GetText("IDS_CMS_COLOR_COLOR"), vehicleColor1);
+            properties.Add(property_VehicleColor);
 
             float fLikelihood = float.Parse(Likelihood.ToString()) / 10.0f;
             ResultProperty property_Likelihood = new ResultProperty("Likelihood", fLikelihood.ToString());

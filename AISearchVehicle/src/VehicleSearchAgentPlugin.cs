@@ -28,9 +28,9 @@ namespace AISearchVehicle.SearchAgent
             if (_initialized)
                 return;
 
-            var con = Resource1.icon_vehicle;
+            var icon = Resource1.icon_vehicle;
 
-            SearchFilterCategory = new OtherSearchFilterCategory(Language.GetInstance().GetText("IDS_CMS_VEHICLE"), con, new SearchFilter[] { VehicleSearchDefinition.VehicleTypeFilter, VehicleSearchDefinition.VehicleColorFilter });
+            SearchFilterCategory = new OtherSearchFilterCategory(Language.GetInstance().GetText("IDS_CMS_VEHICLE"), icon, new SearchFilter[] { VehicleSearchDefinition.VehicleTypeFilter, VehicleSearchDefinition.VehicleColorFilter });
             _initialized = true;
         }
 
