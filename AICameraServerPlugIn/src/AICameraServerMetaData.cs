@@ -45,25 +45,25 @@ namespace AICameraServerPlugIn
 
             value = ((UInt64)1 << Version_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((Likelihood) << Likelihood_bitposition);
+            value = (Likelihood << Likelihood_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((Gender) << Gender_bitposition);
+            value = (Gender << Gender_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((UpColor1) << UpColor1_bitposition);
+            value = (UpColor1 << UpColor1_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((UpColor2) << UpColor2_bitposition);
+            value = (UpColor2 << UpColor2_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((LowColor1) << LowColor1_bitposition);
+            value = (LowColor1 << LowColor1_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((LowColor2) << LowColor2_bitposition);
+            value = (LowColor2 << LowColor2_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((UpLen) << UpLen_bitposition);
+            value = (UpLen << UpLen_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((LowLen) << LowLen_bitposition);
+            value = (LowLen << LowLen_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((Hat) << Hat_bitposition);
+            value = (Hat << Hat_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((Bag) << Bag_bitposition);
+            value = (Bag << Bag_bitposition);
             temp = (temp | (Int64)value);
 
             return (UInt64)temp;
@@ -154,13 +154,13 @@ namespace AICameraServerPlugIn
 
             value = ((UInt64)1 << Version_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((Likelihood) << Likelihood_bitposition);
+            value = (Likelihood << Likelihood_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((Type) << Type_bitposition);
+            value = (Type << Type_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((Color1) << Color1_bitposition);
+            value = (Color1 << Color1_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((Color2) << Color2_bitposition);
+            value = (Color2 << Color2_bitposition);
             temp = (temp | (Int64)value);
 
             return (UInt64)temp;
@@ -240,17 +240,17 @@ namespace AICameraServerPlugIn
 
             value = ((UInt64)1 << Version_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((Likelihood) << Likelihood_bitposition);
+            value = (Likelihood << Likelihood_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((Gender) << Gender_bitposition);
+            value = (Gender << Gender_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((Age) << Age_bitposition);
+            value = (Age << Age_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((Hat) << Hat_bitposition);
+            value = (Hat << Hat_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((Glass) << Glass_bitposition);
+            value = (Glass << Glass_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((Mask) << Mask_bitposition);
+            value = (Mask << Mask_bitposition);
             temp = (temp | (Int64)value);
 
             return (UInt64)temp;
@@ -308,7 +308,7 @@ namespace AICameraServerPlugIn
 
             value = ((UInt64)1 << Version_bitposition);
             temp = (temp | (Int64)value);
-            value = (UInt64)((Likelihood) << Likelihood_bitposition);
+            value = (Likelihood << Likelihood_bitposition);
             temp = (temp | (Int64)value);
 
             return (UInt64)temp;

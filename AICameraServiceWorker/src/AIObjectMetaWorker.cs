@@ -545,7 +545,7 @@ namespace AICameraServiceWorker
             {
                 string bag = bagNode.InnerText;
                 DebugLog.WriteLine("AICameraServiceWorker: person bag wear:" + bag);
-                person.Bag = (UInt64)1;
+                person.Bag = 1;
             }
 
             XmlNode topColorNode;
@@ -699,11 +699,11 @@ namespace AICameraServiceWorker
                 DebugLog.WriteLine("AICameraServiceWorker: face optical wear:" + glass);
                 if ((glass == "True") || (glass == "true"))
                 {
-                    face.Glass = (UInt64)1;
+                    face.Glass = 1;
                 }
                 else
                 {
-                    face.Glass = (UInt64)2;
+                    face.Glass = 2;
                 }
 
             }
@@ -721,11 +721,11 @@ namespace AICameraServiceWorker
                 DebugLog.WriteLine("AICameraServiceWorker: face mask wear:" + mask);
                 if ((mask == "True") || (mask == "true"))
                 {
-                    face.Mask = (UInt64)1;
+                    face.Mask = 1;
                 }
                 else
                 {
-                    face.Mask = (UInt64)2;
+                    face.Mask = 2;
                 }
             }
 

@@ -124,7 +124,7 @@ namespace AISearchVehicle.SearchAgent
             ResultProperty property_VehicleColor = new ResultProperty(this.languageInstance.GetText("IDS_CMS_COLOR_COLOR"), vehicleColor1);
             properties.Add(property_VehicleColor);
 
-            float fLikelihood = float.Parse(Likelihood.ToString()) / 10.0f;
+            float fLikelihood = Likelihood / 10.0f;
             ResultProperty property_Likelihood = new ResultProperty("Likelihood", fLikelihood.ToString());
             properties.Add(property_Likelihood);
 
